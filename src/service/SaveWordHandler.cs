@@ -1,0 +1,20 @@
+using file_runner.common;
+using file_runner.vo;
+using System.Collections;
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace file_runner.service {
+    class SaveWordHandler : ResultHandler {
+        public override Hashtable handle(Bitmap resultImg, Config config, string resultFullPath) {
+            string tmpImgPath = CommonUtil.getRandomFilePath(config.workDir, ".jpg");
+            resultImg.Save(tmpImgPath);
+            WordUtil.img2Doc(tmpImgPath, resultFullPath, config.workDir);
+            Hashtable resulth = new Hashtable();
+            resulth.Add("title", "已导出word文档");
+            resulth.Add("body", "文档已保存在: \r\n" + resultFullPath);
+            return resulth;
+        }
+
+    }
+}
