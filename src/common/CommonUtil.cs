@@ -255,7 +255,7 @@ namespace file_runner.common
         }
 
         //批量释放资源
-        public static void dispose(IDisposable[] objs)
+        public static void dispose(params IDisposable[] objs)
         {
             if (objs == null)
             {

@@ -1,0 +1,7 @@
+namespace file_runner.vo
+{
+    public class UrlReq : BaseReq
+    {
+        public string url { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace file_runner.vo.loadicon
+{
+    public class StringLoadIconParseResult : BaseLoadIconParseResult
+    {
+        public string str { get; set; }
+    }
+}
