@@ -41,8 +41,9 @@ namespace Microsoft.Office.Interop.Word
             ref object saveNativePictureFormat, ref object saveFormsData, ref object saveAsAOCELetter, ref object encoding,
             ref object insertLineBreaks, ref object allowSubstitutions, ref object lineEnding, ref object addBiDiMarks)
         {
-            StringBuilder html = new StringBuilder("<html><head><meta charset=\"utf-8\"></head>");
-            html.Append(Invariant("<body style=\"margin:{0}pt {1}pt {2}pt {3}pt\">", PageSetup.TopMargin, PageSetup.RightMargin, PageSetup.BottomMargin, PageSetup.LeftMargin + PageSetup.Gutter));
+            StringBuilder html = new StringBuilder("<html><head><meta charset=\"utf-8\">");
+            html.Append(Invariant("<style>@page {{ margin: {0}pt {1}pt {2}pt {3}pt }} body {{ margin: 0 }}</style></head><body>",
+                PageSetup.TopMargin, PageSetup.RightMargin, PageSetup.BottomMargin, PageSetup.LeftMargin + PageSetup.Gutter));
             foreach (InlineShape shape in InlineShapes.shapes)
             {
                 html.Append(Invariant("<img style=\"display:block;width:{0}pt;height:{1}pt\" src=\"data:{2};base64,{3}\">",

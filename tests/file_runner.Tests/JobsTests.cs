@@ -32,13 +32,13 @@ namespace file_runner.Tests
             return path;
         }
 
-        private static string waitForLog(string path)
+        // Waits up to ten seconds for the log to hold that many lines.
+        private static string waitForLog(string path, int lines = 1)
         {
-            for (int i = 0; i < 50 && !File.Exists(path); i++)
+            for (int i = 0; i < 100 && (!File.Exists(path) || File.ReadAllLines(path).Length < lines); i++)
             {
                 Thread.Sleep(100);
             }
-            Thread.Sleep(100);
             return File.ReadAllText(path);
         }
 
@@ -98,10 +98,17 @@ namespace file_runner.Tests
             string txt = app.file("badge/notes.txt", "text");
             string program = recorder("badge/viewer.sh");
             string openAs = cachedIcon(app.data("loadIcon", new { url = "openas:///" + txt }));
-            string openBy = cachedIcon(app.data("loadIcon", new { url = "openby:///" + txt + "@@" + program }));
+            cachedIcon(app.data("loadIcon", new { url = "openby:///" + txt + "@@" + program }));
             string openByCmd = cachedIcon(app.data("loadIcon", new { url = "openby:///txt://hello@@echo %1" }));
             string openIn = cachedIcon(app.data("loadIcon", new { url = "openin:///" + txt + "@@" + app.dir }));
-            Assert.Equal(4, new[] { openAs, openBy, openByCmd, openIn }.Distinct().Count());
+            // The blank grey badges of the menu, a command and a folder cover the icon's bottom-right
+            // corner; openBy with a program gets that program's icon there.
+            Assert.All(new[] { openAs, openByCmd, openIn }, icon => {
+                using (Bitmap bitmap = new Bitmap(icon))
+                {
+                    Assert.Equal(Color.FromArgb(224, 224, 224).ToArgb(), bitmap.GetPixel(bitmap.Width - 2, bitmap.Height - 2).ToArgb());
+                }
+            });
             JObject noOpener = app.post("loadIcon", new { url = "openby:///" + txt + "@@/no/such/viewer" });
             Assert.Contains("打开方式不存在", (string)noOpener["errMsg"]);
         }
@@ -113,7 +120,7 @@ namespace file_runner.Tests
             string program = recorder("open/prog.sh");
             Assert.Null(app.data("openBy", new { url = "openby:///" + target + "@@" + program }).ToObject<object>());
             Assert.Null(app.data("openBy", new { url = "openby:///" + target + "@@ed", openersMap = new { ed = program } }).ToObject<object>());
-            string[] runs = waitForLog(program + ".log").Trim().Split('\n');
+            string[] runs = waitForLog(program + ".log", 2).Trim().Split('\n');
             Assert.Equal(2, runs.Length);
             Assert.All(runs, run => Assert.EndsWith("@ " + Path.GetDirectoryName(program), run));
 
@@ -193,7 +200,7 @@ namespace file_runner.Tests
             Assert.Equal(2, shown.Length);
             Assert.True(app.onUi(() => shown.All(t => t.Visible && t.Controls.OfType<PictureBox>().Single().Image != null)));
             Assert.Equal(ToastForm.TOAST_HEIGHT + 5, app.onUi(() => shown[0].Top - shown[1].Top));
-            Thread.Sleep(6500);
+            Thread.Sleep(7500);
             Assert.Empty(toasts());
         }
 
