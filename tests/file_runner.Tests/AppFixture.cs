@@ -98,13 +98,14 @@ namespace file_runner.Tests
             return path;
         }
 
+        // A PNG picture, red in its top 100 rows and blue below.
         public static string image(string path, int width, int height)
         {
             using (Bitmap bitmap = new Bitmap(width, height))
             using (Graphics g = Graphics.FromImage(bitmap))
             {
-                g.Clear(Color.SteelBlue);
-                g.FillRectangle(Brushes.Orange, 0, 0, width / 2, height / 2);
+                g.Clear(Color.Blue);
+                g.FillRectangle(Brushes.Red, 0, 0, width, 100);
                 bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
             }
             return path;

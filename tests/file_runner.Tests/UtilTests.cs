@@ -105,18 +105,9 @@ namespace file_runner.Tests
             Assert.Equal("中文 text", EncUtil.sm4Decrypt(other, "0123456789abcdef"));
         }
 
-        // A tall picture, red in its top 100 rows and blue below.
         private string tallImage(int width, int height)
         {
-            string path = Path.Combine(dir, "tall.png");
-            using (Bitmap bitmap = new Bitmap(width, height))
-            using (Graphics g = Graphics.FromImage(bitmap))
-            {
-                g.Clear(Color.Blue);
-                g.FillRectangle(Brushes.Red, 0, 0, width, 100);
-                bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Png);
-            }
-            return path;
+            return AppFixture.image(Path.Combine(dir, "tall.png"), width, height);
         }
 
         [Fact]
