@@ -74,6 +74,7 @@ namespace file_runner.common
             {
                 return "";
             }
+            text = text.Trim();
             if (text.StartsWith("http://") || text.StartsWith("https://"))
             {
                 return text.Trim();
@@ -123,15 +124,13 @@ namespace file_runner.common
                 {
                     Console.Write("has img");
                     Image img = Clipboard.GetImage();
+                    disposeObjs.Add(img);
                     if (img != null && img.Width > 0 && img.Height > 0)
                     {
                         //尝试保存文件
                         string ext = ".jpg";
                         targetFileName = CommonUtil.getRandomFilePath(saveDir, ext);
-                        // Image.Save without a format argument writes the image's raw format,
-                        // which for clipboard bitmaps is not JPEG. The file keeps the .jpg
-                        // extension anyway.
-                        img.Save(targetFileName);
+                        img.Save(targetFileName, System.Drawing.Imaging.ImageFormat.Jpeg);
 
                         //使用目标文件名
                         title = "图片";
@@ -253,12 +252,13 @@ namespace file_runner.common
                 if (Clipboard.ContainsImage())
                 {
                     Image img = Clipboard.GetImage();
+                    disposeObjs.Add(img);
                     if (img != null && img.Width > 0 && img.Height > 0)
                     {
                         //尝试保存文件
                         string ext = ".jpg";
                         targetFileName = CommonUtil.getRandomFilePath(saveDir, ext);
-                        img.Save(targetFileName);
+                        img.Save(targetFileName, System.Drawing.Imaging.ImageFormat.Jpeg);
 
                         //使用目标文件名
                         targetFileName = new FileInfo(targetFileName).Name;

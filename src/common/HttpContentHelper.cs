@@ -25,7 +25,7 @@ namespace file_runner.common
             }
             // Only a quoted content value fits. Example: content="0;url=/home" gives "/home". A
             // URL written in quotes inside the content value is not captured.
-            match = Regex.Match(match.Groups[0].Value, "url[ \t\r\n]*=([^'\"]+?)['\"]");
+            match = Regex.Match(match.Groups[0].Value, "url[ \t\r\n]*=([^'\"]+?)['\"]", RegexOptions.IgnoreCase);
             if (!match.Success)
             {
                 throw new Exception("未找到favicon");

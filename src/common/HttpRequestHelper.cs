@@ -11,19 +11,21 @@ namespace file_runner.common
     public class HttpRequestHelper
     {
         /// <summary>
-        /// Sends the file as a multipart POST and decodes the reply as UTF-8. The WebClient is
-        /// never disposed. HTTP errors throw a WebException.
+        /// Sends the file as a multipart POST and decodes the reply as UTF-8. HTTP errors throw a
+        /// WebException.
         /// </summary>
         public static string uploadForJson(string url,string fullPath,string token = null)
         {
-            WebClient webClient = new WebClient();
-            if (!string.IsNullOrWhiteSpace(token))
+            using (WebClient webClient = new WebClient())
             {
-                webClient.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + token.Trim());
+                if (!string.IsNullOrWhiteSpace(token))
+                {
+                    webClient.Headers.Add(HttpRequestHeader.Authorization, "Bearer " + token.Trim());
+                }
+                byte[] bs = webClient.UploadFile(url, fullPath);
+                string json = System.Text.Encoding.UTF8.GetString(bs);
+                return json;
             }
-            byte[] bs = webClient.UploadFile(url, fullPath);
-            string json = System.Text.Encoding.UTF8.GetString(bs);
-            return json;
         }
 
         //发送http请求，若存在跳转，则获取跳转后的响应，返回其中的html，失败返回null

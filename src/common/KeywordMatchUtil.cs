@@ -12,7 +12,7 @@ namespace file_runner.common
         /// </summary>
         public static List<object> getMatchParts(string str, string keyword, int limit = -1)
         {
-            int index = str.ToLower().IndexOf(keyword.ToLower());
+            int index = str.IndexOf(keyword, System.StringComparison.OrdinalIgnoreCase);
             if (index < 0)
             {
                 return new List<object>();

@@ -29,10 +29,10 @@ namespace file_runner.common
         /// </summary>
         public static void img2Pdf(string imgPath, string pdfPath, string workDir)
         {
-            List<string> tmps = null;
+            List<string> tmps = new List<string>();
             try
             {
-                tmps = cutImgs(imgPath, workDir);
+                cutImgs(imgPath, workDir, tmps);
                 img2Pdf(tmps.ToArray(), pdfPath);
             }
             finally
@@ -89,11 +89,11 @@ namespace file_runner.common
 
         /// <summary>
         /// Cuts the image into strips of A4 height-to-width ratio at the image's width, the last
-        /// strip holding the remainder.
+        /// strip holding the remainder. Each strip's path is added to fullpaths before it is
+        /// saved, so the caller can delete what was written even if cutting fails.
         /// </summary>
-        private static List<string> cutImgs(string imgPath, string workDir)
+        private static List<string> cutImgs(string imgPath, string workDir, List<string> fullpaths)
         {
-            List<string> fullpaths = new List<string>();
             List<IDisposable> disposes = new List<IDisposable>();
 
             int width = (int)iTextSharp.text.PageSize.A4.Width;
@@ -113,17 +113,17 @@ namespace file_runner.common
                 while (lastH > h2)
                 {
                     Bitmap bg = new Bitmap(img.Width, h2);
+                    disposes.Add(bg);
                     Graphics gp = Graphics.FromImage(bg);
+                    disposes.Add(gp);
                     Rectangle destRect = new Rectangle(0, 0, img.Width, h2);
                     Rectangle rect = new Rectangle(0, baseH, img.Width, h2);
                     gp.DrawImage(img, destRect, rect, GraphicsUnit.Pixel);
                     gp.Dispose();
                     string tmpPath = CommonUtil.getRandomFilePath(workDir, ".jpg");
+                    fullpaths.Add(tmpPath);
                     bg.Save(tmpPath);
                     bg.Dispose();
-                    fullpaths.Add(tmpPath);
-                    disposes.Add(gp);
-                    disposes.Add(bg);
 
                     lastH -= h2;
                     baseH += h2;
@@ -131,17 +131,17 @@ namespace file_runner.common
                 if (lastH > 0)
                 {
                     Bitmap bg = new Bitmap(img.Width, lastH);
+                    disposes.Add(bg);
                     Graphics gp = Graphics.FromImage(bg);
+                    disposes.Add(gp);
                     Rectangle destRect = new Rectangle(0, 0, img.Width, lastH);
                     Rectangle rect = new Rectangle(0, baseH, img.Width, lastH);
                     gp.DrawImage(img, destRect, rect, GraphicsUnit.Pixel);
                     gp.Dispose();
                     string tmpPath = CommonUtil.getRandomFilePath(workDir, ".jpg");
+                    fullpaths.Add(tmpPath);
                     bg.Save(tmpPath);
                     bg.Dispose();
-                    fullpaths.Add(tmpPath);
-                    disposes.Add(gp);
-                    disposes.Add(bg);
                 }
             }
             finally

@@ -2,6 +2,7 @@ using Microsoft.Office.Interop.Word;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 
 namespace file_runner.common
 {
@@ -16,11 +17,12 @@ namespace file_runner.common
         {
             Application wordApp = null;
             Document doc = null;
-            // Slicing happens before Word starts, so an unreadable image fails without launching
-            // Word.
-            List<ImgFragmentItem> imgPaths = cutImgsByRate(imgPath, A4_WIDTH_HEIGHT_RATE, workDir);
+            List<ImgFragmentItem> imgPaths = new List<ImgFragmentItem>();
             try
             {
+                // Slicing happens before Word starts, so an unreadable image fails without launching
+                // Word.
+                cutImgsByRate(imgPath, A4_WIDTH_HEIGHT_RATE, workDir, imgPaths);
                 //创建空白1页doc文件
                 wordApp = new Application() { };
                 Documents docs = wordApp.Documents;
@@ -101,16 +103,25 @@ namespace file_runner.common
                     {
                     }
                 }
+                // AddPicture has embedded the slices, so the ones cut here are deleted; the source
+                // image is the caller's.
+                foreach (ImgFragmentItem item in imgPaths)
+                {
+                    if (item.path != imgPath)
+                    {
+                        File.Delete(item.path);
+                    }
+                }
             }
         }
 
         /// <summary>
         /// An image already as wide as A4 proportions or wider returns itself as the only item and
-        /// creates no temporary files.
+        /// creates no temporary files. Each slice is added to items before it is saved, so the
+        /// caller can delete what was written even if cutting fails.
         /// </summary>
-        private static List<ImgFragmentItem> cutImgsByRate(string imgPath, double rate, string workDir)
+        private static List<ImgFragmentItem> cutImgsByRate(string imgPath, double rate, string workDir, List<ImgFragmentItem> items)
         {
-            List<ImgFragmentItem> items = new List<ImgFragmentItem>();
             List<IDisposable> disposes = new List<IDisposable>();
             try
             {
@@ -133,19 +144,19 @@ namespace file_runner.common
                 {
                     int tlen = (i + h2) <= img.Height ? h2 : (img.Height - i);
                     Bitmap bg = new Bitmap(img.Width, tlen);
+                    disposes.Add(bg);
                     Graphics gp = Graphics.FromImage(bg);
+                    disposes.Add(gp);
                     Rectangle destRect = new Rectangle(0, 0, img.Width, tlen);
                     Rectangle rect = new Rectangle(0, i, img.Width, tlen);
                     gp.DrawImage(img, destRect, rect, GraphicsUnit.Pixel);
                     gp.Dispose();
                     string tmpPath = CommonUtil.getRandomFilePath(workDir, ".jpg");
-                    bg.Save(tmpPath);
-                    disposes.Add(bg);
-                    disposes.Add(gp);
                     ImgFragmentItem itm = new ImgFragmentItem();
                     itm.path = tmpPath;
                     itm.rate = (1.0 * img.Width) / tlen;
                     items.Add(itm);
+                    bg.Save(tmpPath);
                 }
                 return items;
             }

@@ -11,6 +11,7 @@ namespace file_runner.service {
                 Clipboard.SetImage(resultImg.Clone() as Image);
                 return null;
             });
+            CommonUtil.dispose(resultImg);
             Hashtable resulth = new Hashtable();
             resulth.Add("title", "已生成截图");
             resulth.Add("body", "截图已保存在剪切板");

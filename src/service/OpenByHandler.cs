@@ -65,7 +65,7 @@ namespace file_runner.service
             else if (method.Contains("%1"))
             {
                 string cmd = method.Replace(" \\", "\r\n");
-                runCmd(cmd, srcPath, config);
+                runCmd(cmd, srcPath, config, wrapWithQuote: wrapTargetWithQuote);
                 return null;
             }
             else

@@ -10,7 +10,7 @@ namespace file_runner.service
         public static ResultHandler parse(string resultFullPath)
         {
             string name = resultFullPath.Trim().ToLower();
-            if ("mem" == resultFullPath || "memory" == resultFullPath)
+            if ("mem" == name || "memory" == name)
             {
                 return new CpImgToClipboardHandler();
             }

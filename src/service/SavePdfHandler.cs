@@ -1,6 +1,7 @@
 using file_runner.common;
 using System.Collections;
 using System.Drawing;
+using System.IO;
 
 namespace file_runner.service
 {
@@ -10,7 +11,15 @@ namespace file_runner.service
         {
             string imgFullPath = CommonUtil.getRandomFilePath(config.workDir, ".jpg");
             resultImg.Save(imgFullPath);
-            PdfUtil.img2Pdf(imgFullPath, resultFullPath, config.workDir);
+            CommonUtil.dispose(resultImg);
+            try
+            {
+                PdfUtil.img2Pdf(imgFullPath, resultFullPath, config.workDir);
+            }
+            finally
+            {
+                File.Delete(imgFullPath);
+            }
             Hashtable outVo = new Hashtable();
             outVo.Add("title", "已导出PDF");
             outVo.Add("body", "PDF已保存在: \r\n" + resultFullPath);

@@ -1,6 +1,7 @@
 using file_runner.common;
 using file_runner.vo;
 using System.Drawing;
+using System.IO;
 
 namespace file_runner.service
 {
@@ -21,6 +22,7 @@ namespace file_runner.service
             {
                 resultImg = new Bitmap(img);
             }
+            File.Delete(imgPath);
             return ResultHandler.parse(req.resultFullPath).handle(resultImg, config, req.resultFullPath);
         }
     }

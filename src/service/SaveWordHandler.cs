@@ -2,6 +2,7 @@ using file_runner.common;
 using file_runner.vo;
 using System.Collections;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 
 namespace file_runner.service {
@@ -9,7 +10,12 @@ namespace file_runner.service {
         public override Hashtable handle(Bitmap resultImg, Config config, string resultFullPath) {
             string tmpImgPath = CommonUtil.getRandomFilePath(config.workDir, ".jpg");
             resultImg.Save(tmpImgPath);
-            WordUtil.img2Doc(tmpImgPath, resultFullPath, config.workDir);
+            CommonUtil.dispose(resultImg);
+            try {
+                WordUtil.img2Doc(tmpImgPath, resultFullPath, config.workDir);
+            } finally {
+                File.Delete(tmpImgPath);
+            }
             Hashtable resulth = new Hashtable();
             resulth.Add("title", "已导出word文档");
             resulth.Add("body", "文档已保存在: \r\n" + resultFullPath);

@@ -131,7 +131,7 @@ namespace file_runner.Tests
             JObject answer = app.post("openBy", new { url = "openby:///txt://你好@@echo %1 \\ pause" });
             Assert.Equal("1", (string)answer["code"]);
             string bat = Directory.GetFiles(app.config.workDir, "*.bat").Except(before).Single();
-            Assert.Equal("echo \"你好\"\r\n pause", Encoding.GetEncoding("GBK").GetString(File.ReadAllBytes(bat)));
+            Assert.Equal("echo 你好\r\n pause", Encoding.GetEncoding("GBK").GetString(File.ReadAllBytes(bat)));
         }
 
         [Fact]

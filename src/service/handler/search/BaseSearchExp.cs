@@ -17,7 +17,7 @@ namespace file_runner.service.handler.search
         //全文搜索
         protected bool baseSearch(String str, String keyword, out int from, out int to)
         {
-            int pos = str.ToLower().IndexOf(keyword.ToLower());
+            int pos = str.IndexOf(keyword, StringComparison.OrdinalIgnoreCase);
             if (pos >= 0)
             {
                 from = pos;

@@ -12,7 +12,7 @@ namespace file_runner.service.handler.search
         public override SearchResultItem doMatch(MindMapInfo map)
         {
             var tags = null==map.tags? BLANk_LIST : map.tags;
-            bool isTagFitered = tags.Any(eachTag => wild ? eachTag.ToLower().Trim().Contains(keyword.ToLower().Trim()) : eachTag.Trim().Equals(keyword.Trim(), StringComparison.OrdinalIgnoreCase));
+            bool isTagFitered = tags.Any(eachTag => wild ? eachTag.ToLowerInvariant().Trim().Contains(keyword.ToLowerInvariant().Trim()) : eachTag.Trim().Equals(keyword.Trim(), StringComparison.OrdinalIgnoreCase));
             if (searchMatched && isTagFitered || !searchMatched && !isTagFitered)
             {//收录（命中了标签），或者 不收录（没有命中标签）
                 SearchResultItem item = new SearchResultItem();

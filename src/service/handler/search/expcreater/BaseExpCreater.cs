@@ -14,7 +14,7 @@ namespace file_runner.service.handler.search.expcreater
                 strItem = strItem.Replace(letters[idx], cr);
                 idx++;
             }
-            strItem = strItem.ToLower().Trim();
+            strItem = strItem.ToLowerInvariant().Trim();
             return strItem;
         }
     }
