@@ -103,13 +103,19 @@ namespace file_runner.common
                     {
                     }
                 }
-                // AddPicture has embedded the slices, so the ones cut here are deleted; the source
-                // image is the caller's.
+                // The slices cut here are deleted whether or not the export succeeded (AddPicture
+                // embeds them), quietly as PdfUtil does; the source image is the caller's.
                 foreach (ImgFragmentItem item in imgPaths)
                 {
                     if (item.path != imgPath)
                     {
-                        File.Delete(item.path);
+                        try
+                        {
+                            File.Delete(item.path);
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                 }
             }
