@@ -142,35 +142,35 @@ namespace file_runner.common
                 }
 
                 //否则视为文件名，从注册表中“应用程序配置项”寻找 支持带后缀的文件名
-                string[] isTargetFile = getMatchedFullpathByRegeditAppPath(str);
-                if (isTargetFile != null)
+                string[] appPathMatch = getMatchedFullpathByRegeditAppPath(str);
+                if (appPathMatch != null)
                 {
                     r.succ = true;
                     r.isDir = false;
                     r.isFile = true;
                     r.originStr = str;
-                    r.validPath = isTargetFile[0];
-                    string workDir = isTargetFile[1];
+                    r.validPath = appPathMatch[0];
+                    string workDir = appPathMatch[1];
                     // When the registry entry has no working directory, the folder of the program
                     // is used.
-                    if (null == isTargetFile[1] || "" == isTargetFile[1].Trim())
+                    if (null == appPathMatch[1] || "" == appPathMatch[1].Trim())
                     {
-                        workDir = new FileInfo(isTargetFile[0]).Directory.FullName;
+                        workDir = new FileInfo(appPathMatch[0]).Directory.FullName;
                     }
                     r.workDir = workDir;
                     return r;
                 }
 
                 //否则视为文件名，从环境变量寻找 支持带后缀的文件名
-                string isTargetFile2 = getMatchedFullpathByEnv(str);
-                if (isTargetFile2 != null)
+                string envMatch = getMatchedFullpathByEnv(str);
+                if (envMatch != null)
                 {
                     r.succ = true;
                     r.isDir = false;
                     r.isFile = true;
                     r.originStr = str;
-                    r.validPath = isTargetFile2;
-                    r.workDir = new FileInfo(isTargetFile2).Directory.FullName;
+                    r.validPath = envMatch;
+                    r.workDir = new FileInfo(envMatch).Directory.FullName;
                     return r;
                 }
 
@@ -256,10 +256,10 @@ namespace file_runner.common
                     continue;
                 }
                 // Folders are searched in PATH order, so the first match is returned.
-                string isTargetFile = Path.Combine(pathEnv.Trim(), filename);
-                if (File.Exists(isTargetFile))
+                string candidatePath = Path.Combine(pathEnv.Trim(), filename);
+                if (File.Exists(candidatePath))
                 {
-                    return isTargetFile;
+                    return candidatePath;
                 }
             }
             return null;
@@ -267,19 +267,19 @@ namespace file_runner.common
 
         public static string[] getMatchedFullpathByRegeditAppPath(string filename)
         {
-            string[] matchFileByEnv = getMatchedFullpathByRegeditAppPathSingle(filename);
-            if (matchFileByEnv != null)
+            string[] matchFileByRegedit = getMatchedFullpathByRegeditAppPathSingle(filename);
+            if (matchFileByRegedit != null)
             {
-                return matchFileByEnv;
+                return matchFileByRegedit;
             }
 
-            //否则视为文件名，从系统PATH中补充文件格式（带后缀）后寻找
+            //否则视为文件名，补充文件格式（带后缀）后从注册表中寻找
             foreach (string s in DEFAULT_FILE_EXTS)
             {
-                matchFileByEnv = getMatchedFullpathByRegeditAppPathSingle(filename + s);
-                if (matchFileByEnv != null)
+                matchFileByRegedit = getMatchedFullpathByRegeditAppPathSingle(filename + s);
+                if (matchFileByRegedit != null)
                 {
-                    return matchFileByEnv;
+                    return matchFileByRegedit;
                 }
             }
             return null;

@@ -50,14 +50,14 @@ namespace file_runner.common
                     missing2Idx = System.Type.Missing;
                     missing3Idx = System.Type.Missing;
                     missing4Idx = System.Type.Missing;
-                    InlineShape shale = inlineShapes.AddPicture(path.path, ref missing2Idx, ref missing3Idx, ref missing4Idx);
-                    shale.ScaleWidth = 100;
-                    shale.ScaleHeight = 100;
+                    InlineShape shape = inlineShapes.AddPicture(path.path, ref missing2Idx, ref missing3Idx, ref missing4Idx);
+                    shape.ScaleWidth = 100;
+                    shape.ScaleHeight = 100;
                     //设置图片大小
-                    shale.Width = A4_WIDTH_PTS;
+                    shape.Width = A4_WIDTH_PTS;
                     // Height follows the slice's own width-to-height ratio so the picture keeps
                     // its proportions at full page width.
-                    shale.Height = (float)(A4_WIDTH_PTS / path.rate);
+                    shape.Height = (float)(A4_WIDTH_PTS / path.rate);
                 }
 
                 foreach (Window window in doc.Windows)

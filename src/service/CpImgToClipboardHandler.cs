@@ -12,10 +12,10 @@ namespace file_runner.service {
                 return null;
             });
             CommonUtil.dispose(resultImg);
-            Hashtable resulth = new Hashtable();
-            resulth.Add("title", "已生成截图");
-            resulth.Add("body", "截图已保存在剪切板");
-            return resulth;
+            Hashtable result = new Hashtable();
+            result.Add("title", "已生成截图");
+            result.Add("body", "截图已保存在剪切板");
+            return result;
         }
 
     }

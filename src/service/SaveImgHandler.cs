@@ -9,10 +9,10 @@ namespace file_runner.service {
         public override Hashtable handle(Bitmap resultImg, Config config, string resultFullPath) {
             resultImg.Save(resultFullPath);
             CommonUtil.dispose(resultImg);
-            Hashtable resulth = new Hashtable();
-            resulth.Add("title", "已导出图片");
-            resulth.Add("body", "图片已保存在: \r\n" + resultFullPath);
-            return resulth;
+            Hashtable result = new Hashtable();
+            result.Add("title", "已导出图片");
+            result.Add("body", "图片已保存在: \r\n" + resultFullPath);
+            return result;
         }
 
     }

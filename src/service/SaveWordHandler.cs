@@ -16,10 +16,10 @@ namespace file_runner.service {
             } finally {
                 File.Delete(tmpImgPath);
             }
-            Hashtable resulth = new Hashtable();
-            resulth.Add("title", "已导出word文档");
-            resulth.Add("body", "文档已保存在: \r\n" + resultFullPath);
-            return resulth;
+            Hashtable result = new Hashtable();
+            result.Add("title", "已导出word文档");
+            result.Add("body", "文档已保存在: \r\n" + resultFullPath);
+            return result;
         }
 
     }

@@ -50,11 +50,11 @@ namespace file_runner.service.handler.search
                 {
                     break;//无成对引号包含部分
                 }
-                int PREFIX_TYPE = 2;
+                int prefixType = 2;
                 if (from + 1 >= to)
                 {//没有找到闭合的引号，只有一个引号
                     to = exp.Length;
-                    PREFIX_TYPE = 1;
+                    prefixType = 1;
                     hasUncloseQuot = true;
                 }
                 String prefix = exp.Substring(0, from);
@@ -67,7 +67,7 @@ namespace file_runner.service.handler.search
                 String newQuotBlock = quotBlock.Replace(" ", ESCAPE_SPACE).Replace("　", ESCAPE_FULL_SPACE).Replace("\"", "").Trim();
                 if ("" != newQuotBlock)
                 {
-                    newQuotBlock = (1 == PREFIX_TYPE ? PREFIX_QUOT : PREFIX_BIQUOT) + newQuotBlock;
+                    newQuotBlock = (1 == prefixType ? PREFIX_QUOT : PREFIX_BIQUOT) + newQuotBlock;
                 }
                 exp = prefix + newQuotBlock + suffix;
                 //下一次从当前from开始

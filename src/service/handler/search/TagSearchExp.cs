@@ -7,13 +7,13 @@ namespace file_runner.service.handler.search
     //标签搜索
     public class TagSearchExp : BaseSearchExp
     {
-        private static readonly List<String> BLANk_LIST = new List<string>();
+        private static readonly List<String> BLANK_LIST = new List<string>();
         public bool wild { get; set; }
         public override SearchResultItem doMatch(MindMapInfo map)
         {
-            var tags = null==map.tags? BLANk_LIST : map.tags;
-            bool isTagFitered = tags.Any(eachTag => wild ? eachTag.ToLowerInvariant().Trim().Contains(keyword.ToLowerInvariant().Trim()) : eachTag.Trim().Equals(keyword.Trim(), StringComparison.OrdinalIgnoreCase));
-            if (searchMatched && isTagFitered || !searchMatched && !isTagFitered)
+            var tags = null==map.tags? BLANK_LIST : map.tags;
+            bool isTagFiltered = tags.Any(eachTag => wild ? eachTag.ToLowerInvariant().Trim().Contains(keyword.ToLowerInvariant().Trim()) : eachTag.Trim().Equals(keyword.Trim(), StringComparison.OrdinalIgnoreCase));
+            if (searchMatched && isTagFiltered || !searchMatched && !isTagFiltered)
             {//收录（命中了标签），或者 不收录（没有命中标签）
                 SearchResultItem item = new SearchResultItem();
                 item.map = map;
