@@ -20,7 +20,7 @@ namespace file_runner.common
         /// </summary>
         public static bool hasContent()
         {
-            return (Clipboard.ContainsText() || Clipboard.ContainsFileDropList()) || Clipboard.ContainsImage();
+            return Clipboard.ContainsText() || Clipboard.ContainsFileDropList() || Clipboard.ContainsImage();
         }
 
         //尝试从剪贴板获取本地文件名（形式为file:///C:/dir/test.m4）
@@ -77,11 +77,11 @@ namespace file_runner.common
             text = text.Trim();
             if (text.StartsWith("http://") || text.StartsWith("https://"))
             {
-                return text.Trim();
+                return text;
             }
             if (text.StartsWith("www."))
             {
-                return "http://" + text.Trim();
+                return "http://" + text;
             }
             return "";
         }

@@ -50,7 +50,7 @@ namespace file_runner.common
             {
                 throw new Exception("未找到脚本中的地址跳转（location.href='xxx'）");
             }
-            return match.Groups[1].Value.ToString().Trim();
+            return match.Groups[1].Value.Trim();
         }
 
         //从html页面中读取图标

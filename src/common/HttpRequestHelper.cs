@@ -97,7 +97,7 @@ namespace file_runner.common
             }
         }
 
-        //创建haHttpClient对象
+        //创建HttpClient对象
         private static HttpClient createHttpClient(int timeoutSecs)
         {
             WebRequestHandler wrh = new WebRequestHandler();

@@ -349,7 +349,7 @@ namespace file_runner.common
             }
             if (str.EndsWith("\""))
             {
-                str = (str.Substring(0, str.Length - 1)).Trim();
+                str = str.Substring(0, str.Length - 1).Trim();
             }
             return str;
 

@@ -64,7 +64,7 @@ namespace file_runner.service
                 {
                     toast.Dispose();
                 }
-                catch (Exception ex) { }
+                catch (Exception) { }
             }
             //延时
             else
@@ -78,7 +78,7 @@ namespace file_runner.service
                     {
                         toast.Dispose();
                     }
-                    catch (Exception ex) { }
+                    catch (Exception) { }
                 });
             }
 
@@ -91,7 +91,6 @@ namespace file_runner.service
                 {
                     //新弹窗位置
                     int newLeft = Screen.PrimaryScreen.WorkingArea.Width - ToastForm.TOAST_WIDTH - ToastForm.TOAST_MARGIN;
-                    int newTop = Screen.PrimaryScreen.WorkingArea.Height;
                     int move = ToastForm.TOAST_HEIGHT + 5;
 
                     //已显示窗口的最小Top位置
@@ -129,8 +128,7 @@ namespace file_runner.service
                     }
 
                 }
-                catch (Exception ex) { 
-                } finally { 
+                catch (Exception) { 
                 }
             });
         }

@@ -40,7 +40,7 @@ namespace file_runner.service {
         public override object handle(BaseReq generalReq) {
             SearchReq req = (SearchReq)generalReq;
 
-            if (req.onlyTags == true) {
+            if (req.onlyTags) {
                 //仅返回标签
                 List<string> allTags = null;
                 lock (lockObj) {
