@@ -53,8 +53,8 @@ namespace file_runner.common
             var cipher = CipherUtilities.GetCipher("SM4/ECB/PKCS5Padding");
             cipher.Init(false, param);
             Byte[] outputBytes = cipher.DoFinal(sourceData);
-            string base64Str = Encoding.UTF8.GetString(outputBytes);
-            return base64Str;
+            string plaintext = Encoding.UTF8.GetString(outputBytes);
+            return plaintext;
         }
     }
 }
